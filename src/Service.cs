@@ -1,0 +1,9 @@
+namespace Velnotec
+{
+    internal class Service
+    {
+        public Service()
+        {
+        }
+    }
+}
