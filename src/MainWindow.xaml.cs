@@ -7,6 +7,7 @@ using System.Text.Json.Serialization;
 using System.Windows;
 using System.Windows.Controls;
 using MsgKit;
+using Task = System.Threading.Tasks.Task;
 using Outlook = Microsoft.Office.Interop.Outlook;
 
 namespace Velnotec
