@@ -75,13 +75,8 @@ namespace Velnotec
                 if (!mailboxname.Equals(""))
                 {
                     txt_block1.SelectedItem = mailboxname;
-                    // This combobox has a list of folders under the 'root'
-                    // example: tenders, and archive.
-                    // so archived emails are moved to the archive folder if needed
-                    foreach (Microsoft.Office.Interop.Outlook.Folder fmailbox in targetMailbox.Folders)
-                    {
-                        txt_combo2.Items.Add(fmailbox.Name);
-                    }
+                    // Selecting the mailbox lists its folders under the 'root' (ComboBox_SelectionChanged),
+                    // example: tenders, and archive; then the saved folder is selected among them.
                     txt_combo2.SelectedItem = fldName;
                 }
 
