@@ -21,6 +21,7 @@ namespace Velnotec
         private int i = 0;
         private string lastMsg = "";
         private bool is_done = false;            
+        private bool is_running = false;
         private string mailboxname = "";
         private string fldName = "";
         private static readonly HttpClient sharedClient = new();
@@ -102,6 +103,7 @@ namespace Velnotec
         // Automated C# EML Generator
         static void CreateEmlFile(string filePath)
         {
+            string[] oldFiles = Directory.GetFiles(Path.GetDirectoryName(filePath)!, "*.eml");
             // 1. Create the email using native C# tools
             using (System.Net.Mail.MailMessage mail = new System.Net.Mail.MailMessage())
             {
@@ -120,8 +122,8 @@ namespace Velnotec
                 }
             }
 
-            // 3. The SmtpClient saves internal .eml files with random names. We must rename it to match your needs.
-            string generatedPickupFile = Directory.GetFiles(Path.GetDirectoryName(filePath), "*.eml")[0];
+            // 3. The SmtpClient saves internal .eml files with random names: the new one is the file that was not there before. We must rename it to match your needs.
+            string generatedPickupFile = Directory.GetFiles(Path.GetDirectoryName(filePath), "*.eml").Except(oldFiles).First();
 
             if (File.Exists(filePath)) File.Delete(filePath);
             File.Move(generatedPickupFile, filePath);
@@ -139,6 +141,7 @@ namespace Velnotec
                 "<br /> Free resume and job search portal<br /><br />" +
                 "<br />";
 
+            string[] oldFiles = Directory.GetFiles(Path.GetDirectoryName(filePath)!, "*.eml");
             // 1. Create the email using native C# tools
             using (System.Net.Mail.MailMessage mail = new System.Net.Mail.MailMessage())
             {
@@ -157,8 +160,8 @@ namespace Velnotec
                 }
             }
 
-            // 3. The SmtpClient saves internal .eml files with random names. We must rename it to match your needs.
-            string generatedPickupFile = Directory.GetFiles(Path.GetDirectoryName(filePath), "*.eml")[0];
+            // 3. The SmtpClient saves internal .eml files with random names: the new one is the file that was not there before. We must rename it to match your needs.
+            string generatedPickupFile = Directory.GetFiles(Path.GetDirectoryName(filePath), "*.eml").Except(oldFiles).First();
 
             if (File.Exists(filePath)) File.Delete(filePath);
             File.Move(generatedPickupFile, filePath);
@@ -201,6 +204,8 @@ namespace Velnotec
             lbl_status.Content = "Getting data...";
             btn_fetch.IsEnabled = false;
             cnt = 0;            
+            if (is_running) return; // a loop that Stop has not yet ended goes on
+            is_running = true;
             do
             {
                 poll_server();                
@@ -217,6 +222,7 @@ namespace Velnotec
                     await Task.Delay(1000);
                 }
             } while (cnt < 10);
+            is_running = false;
         }
         async void poll_server()
         {
@@ -269,6 +275,7 @@ namespace Velnotec
                 }
                 // 5. Process the results ---------> move to outlook folder
                 lbl_status.Content = "Parsing data and pushing to Outlook.";                
+                string prevMsg = lastMsg;
                 foreach (ArrayList currentArrayList in dataList)
                 {                    
                     // Retrieve the values from the ArrayList. The ArrayList elements are the array that is received from server.
@@ -278,7 +285,13 @@ namespace Velnotec
                     string job_id = currentArrayList[1].ToString();
                     string u_id = currentArrayList[11].ToString();
                     CreateEmlFile(path, currentArrayList[4].ToString(), "mail@velnotec.example", subject, System.Net.WebUtility.HtmlEncode(currentArrayList[3].ToString()).Replace("\n", "<br />"), job_id, u_id);
-                    saveMsg(path);
+                    if (!saveMsg(path))
+                    {
+                        // Not imported: keep the last id from before this fetch, so the message comes again
+                        lastMsg = prevMsg;
+                        saveFile(mailboxname + ";" + fldName + ";" + prevMsg);
+                        break;
+                    }
                     if (i == 0)
                     {
                         lastMsg = msgNo;
@@ -307,7 +320,7 @@ namespace Velnotec
             }
             is_done = true;
         }       
-        private void saveMsg( string emlPath)
+        private bool saveMsg( string emlPath)
         {
             try
             {
@@ -382,9 +395,12 @@ namespace Velnotec
                                 // The imported email is in a temporary location, move it now
                                 Outlook.MailItem movedEmail = (Outlook.MailItem)email.Move(velnotecFolder);
                                 movedEmail.Save();
+                                Marshal.ReleaseComObject(movedEmail);
+                                Marshal.ReleaseComObject(email);
 
                                 if (File.Exists(emlPath)) File.Delete(emlPath);
                                 if (File.Exists(msgFile)) File.Delete(msgFile);
+                                return true;
                             }
                             catch (Exception ex)
                             {
@@ -413,6 +429,7 @@ namespace Velnotec
             {
                 MessageBox.Show("An unexpected error occurred: " + ex.Message, "Error");
             }
+            return false;
         }        
         private void Window_Closing(object sender, System.ComponentModel.CancelEventArgs e) 
         {
