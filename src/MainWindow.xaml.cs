@@ -18,7 +18,7 @@ namespace Velnotec
     public partial class MainWindow : Window
     {
         private long cnt = 0;
-        private int i = 0;
+        private int importedCount = 0;
         private string lastMsg = "";
         private bool is_done = false;            
         private bool is_running = false;
@@ -213,7 +213,7 @@ namespace Velnotec
                 {
                     await Task.Delay(500);
                 } while (!is_done);
-                if (i < 10)
+                if (importedCount < 10)
                 {
                     await Task.Delay(10000);
                 }
@@ -249,7 +249,7 @@ namespace Velnotec
             }
             List<ArrayList> dataList = [];           
             lbl_status.Content = "Trying to retrieve data from Velnotec...";
-            i = 0;
+            importedCount = 0;
             is_done = false;
 
             try
@@ -292,12 +292,12 @@ namespace Velnotec
                         saveFile(mailboxname + ";" + fldName + ";" + prevMsg);
                         break;
                     }
-                    if (i == 0)
+                    if (importedCount == 0)
                     {
                         lastMsg = msgNo;
                         saveFile(mailboxname + ";" + fldName + ";" + msgNo);
                     }
-                    i += 1;
+                    importedCount += 1;
 
                     System.Diagnostics.Debug.WriteLine("--- End of ArrayList ---");
                 }
@@ -549,9 +549,9 @@ namespace Velnotec
                         }
                     }
                 }                
-                foreach (Outlook.Folder mailbox in targetMailbox.Folders)
+                foreach (Outlook.Folder folder in targetMailbox.Folders)
                 {
-                    txt_combo2.Items.Add(mailbox.Name);
+                    txt_combo2.Items.Add(folder.Name);
                 }
             }
             catch (COMException ex)
