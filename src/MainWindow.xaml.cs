@@ -49,10 +49,10 @@ namespace Velnotec
                 }
             }
             System.Diagnostics.Debug.WriteLine("MailBox Name: " + mailboxname);
-            // 1. Wrap Outlook Interop calls in a try-catch block
+            // Wrap Outlook Interop calls in a try-catch block
             try
             {
-                // 1. Check if the Outlook Application object is already cached
+                // Check if the Outlook Application object is already cached
                 if (outlookApp == null)
                 {
                     // Uses the Outlook COM class ID directly as a string GUID
@@ -62,7 +62,7 @@ namespace Velnotec
                     );
                 }
 
-                // 2. Get the MAPI Namespace from the cached application
+                // Get the MAPI Namespace from the cached application
                 if (mapiNamespace == null)
                 {
                     mapiNamespace = outlookApp.GetNamespace("MAPI");
@@ -104,7 +104,7 @@ namespace Velnotec
         static void CreateEmlFile(string filePath)
         {
             string[] oldFiles = Directory.GetFiles(Path.GetDirectoryName(filePath)!, "*.eml");
-            // 1. Create the email using native C# tools
+            // Create the email using native C# tools
             using (System.Net.Mail.MailMessage mail = new System.Net.Mail.MailMessage())
             {
                 mail.From = new System.Net.Mail.MailAddress("sender@example.com", "John Doe");
@@ -113,7 +113,7 @@ namespace Velnotec
                 mail.Body = "<h1>Hello!</h1><p>This email was written as an EML and imported via C#.</p>";
                 mail.IsBodyHtml = true;
 
-                // 2. Intercept the output by forcing the SmtpClient to save to disk instead of sending
+                // Intercept the output by forcing the SmtpClient to save to disk instead of sending
                 using (System.Net.Mail.SmtpClient client = new System.Net.Mail.SmtpClient())
                 {
                     client.DeliveryMethod = System.Net.Mail.SmtpDeliveryMethod.SpecifiedPickupDirectory;
@@ -122,7 +122,7 @@ namespace Velnotec
                 }
             }
 
-            // 3. The SmtpClient saves internal .eml files with random names: the new one is the file that was not there before. We must rename it to match your needs.
+            // The SmtpClient saves internal .eml files with random names: the new one is the file that was not there before. We must rename it to match your needs.
             string generatedPickupFile = Directory.GetFiles(Path.GetDirectoryName(filePath), "*.eml").Except(oldFiles).First();
 
             if (File.Exists(filePath)) File.Delete(filePath);
@@ -142,7 +142,7 @@ namespace Velnotec
                 "<br />";
 
             string[] oldFiles = Directory.GetFiles(Path.GetDirectoryName(filePath)!, "*.eml");
-            // 1. Create the email using native C# tools
+            // Create the email using native C# tools
             using (System.Net.Mail.MailMessage mail = new System.Net.Mail.MailMessage())
             {
                 mail.From = new System.Net.Mail.MailAddress(mail_frm, "");
@@ -151,7 +151,7 @@ namespace Velnotec
                 mail.Body = mail_body;
                 mail.IsBodyHtml = true;
 
-                // 2. Intercept the output by forcing the SmtpClient to save to disk instead of sending
+                // Intercept the output by forcing the SmtpClient to save to disk instead of sending
                 using (System.Net.Mail.SmtpClient client = new System.Net.Mail.SmtpClient())
                 {
                     client.DeliveryMethod = System.Net.Mail.SmtpDeliveryMethod.SpecifiedPickupDirectory;
@@ -160,7 +160,7 @@ namespace Velnotec
                 }
             }
 
-            // 3. The SmtpClient saves internal .eml files with random names: the new one is the file that was not there before. We must rename it to match your needs.
+            // The SmtpClient saves internal .eml files with random names: the new one is the file that was not there before. We must rename it to match your needs.
             string generatedPickupFile = Directory.GetFiles(Path.GetDirectoryName(filePath), "*.eml").Except(oldFiles).First();
 
             if (File.Exists(filePath)) File.Delete(filePath);
@@ -254,14 +254,14 @@ namespace Velnotec
 
             try
             {                
-                // 2. Request the raw JSON string from the API
+                // Request the raw JSON string from the API
                 string jsonResponse = await sharedClient.GetStringAsync(url);
 
-                // 3. Deserialize the JSON string into our .NET Generic List
+                // Deserialize the JSON string into our .NET Generic List
                 // The JsonSerializer automatically handles the outer list
                 List<List<string>> parsedData = JsonSerializer.Deserialize<List<List<string>>>(jsonResponse);
 
-                // 4. Convert each inner List<string> into an ArrayList
+                // Convert each inner List<string> into an ArrayList
                 if (parsedData != null)
                 {
                     foreach (var innerArray in parsedData)
@@ -273,7 +273,7 @@ namespace Velnotec
                         dataList.Add(legacyArrayList);
                     }
                 }
-                // 5. Process the results ---------> move to outlook folder
+                // Process the results ---------> move to outlook folder
                 lbl_status.Content = "Parsing data and pushing to Outlook.";                
                 string prevMsg = lastMsg;
                 foreach (ArrayList currentArrayList in dataList)
@@ -314,7 +314,7 @@ namespace Velnotec
                 // Catches malformed JSON strings
                 txt_error.Text = "Network Error: Could not reach the URL.\n" + jsonEx.Message + txt_error.Text;
             }
-            catch (Exception ex) // Added catch-all for unexpected issues
+            catch (Exception ex) // Catch-all for unexpected issues
             {
                 txt_error.Text = "Network Error: Could not reach the URL.\n" + ex.Message + txt_error.Text;
             }
@@ -324,7 +324,7 @@ namespace Velnotec
         {
             try
             {
-                // 1. Check if the Outlook Application object is already cached
+                // Check if the Outlook Application object is already cached
                 if (outlookApp == null)
                 {
                     // Uses the Outlook COM class ID directly as a string GUID
@@ -334,7 +334,7 @@ namespace Velnotec
                     );
                 }
 
-                // 2. Get the MAPI Namespace from the cached application
+                // Get the MAPI Namespace from the cached application
                 if (mapiNamespace == null)
                 {
                     mapiNamespace = outlookApp.GetNamespace("MAPI");
